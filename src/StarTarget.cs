@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Base type for star destinations.
+/// </summary>
+public class StarTarget : MonoBehaviour
+{
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class TestCompression : MonoBehaviour
+{
+    void Start()
+    {
+        
+    }
+
+    void Update()
+    {
+        
+    }
+}
