@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[System.Serializable]
+public class Enviroment
+{
+    public Color enviromentColor;
+}
