@@ -55,6 +55,7 @@ public static class Scenes
         loader.slider.gameObject.SetActive(false);
         loader.logo = Add<Image>("Logo", loader.transform);
         loader.logoImage = new[] { Asset<Sprite>("logo-main"), Asset<Sprite>("logo-partner") };
+        Add<Button>("Play", loader.transform).onClick.AddListener(loader.OnButtonPressed);
     }
 
     private static void Game()

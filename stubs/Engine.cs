@@ -43,7 +43,7 @@ public class Object
 
     public static void Destroy(Object obj)
     {
-        Host.doomed.Add(obj as GameObject ?? ((Component)obj).gameObject);
+        Host.doomed.Add((GameObject)obj);
     }
 
     public static void DontDestroyOnLoad(Object target)

@@ -75,13 +75,14 @@ public class GameTests
         Application.LoadLevel("Loader");
         Host.Run(0.05f);
         var loader = Object.FindObjectOfType<Loader>();
+        var play = loader.GetComponentsInChildren<Button>()[0].onClick;
         loader.playerName.text = "ab";
-        loader.OnButtonPressed();
+        play.Invoke();
         Host.Run(0.05f);
         Assert.True(loader.error.color.a > 0.5f);
         Assert.Equal("您", PlayerPrefs.GetString("PlayerName"));
         loader.playerName.text = "Abe";
-        loader.OnButtonPressed();
+        play.Invoke();
         Assert.Equal("Abe", PlayerPrefs.GetString("PlayerName"));
         Host.Run(1, () => Game);
         Assert.True(Game);
