@@ -86,7 +86,7 @@ public class Object
 
     private static GameObject Copy(GameObject source, Dictionary<Object, Object> map)
     {
-        var copy = new GameObject(source.name, source.transform is RectTransform ? new[] { typeof(RectTransform) } : new Type[0])
+        var copy = new GameObject(source.name)
         {
             layer = source.layer,
             activeSelf = source.activeSelf
@@ -96,10 +96,6 @@ public class Object
         copy.transform.localPosition = source.transform.localPosition;
         copy.transform.localRotation = source.transform.localRotation;
         copy.transform.localScale = source.transform.localScale;
-        if (source.transform is RectTransform rect)
-        {
-            ((RectTransform)copy.transform).sizeDelta = rect.sizeDelta;
-        }
 
         foreach (var component in source.components.Where(c => !(c is Transform)))
         {
