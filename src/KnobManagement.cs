@@ -10,8 +10,8 @@ public class KnobManagement : MonoBehaviour
 
     public void UpdateKnobValue()
     {
-        // float.Parse throws FormatException on empty or non-numeric text.
-        Knob.SetKnobValue(float.Parse(SetKnobValue.text));
+        if (float.TryParse(SetKnobValue.text, out float value))
+            Knob.SetKnobValue(value);
     }
 
     void Update()

@@ -19,7 +19,7 @@ public static class Vibration
         if (initialized)
             return;
 
-        if (Application.isMobilePlatform)
+        if (Application.platform == RuntimePlatform.Android)
         {
             unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
             currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
@@ -66,7 +66,7 @@ public static class Vibration
 
     public static void Vibrate(long milliseconds)
     {
-        if (Application.isMobilePlatform)
+        if (Application.platform == RuntimePlatform.Android)
         {
             if (AndroidVersion >= 26)
             {
@@ -83,7 +83,7 @@ public static class Vibration
 
     public static void Vibrate(long[] pattern, int repeat)
     {
-        if (Application.isMobilePlatform)
+        if (Application.platform == RuntimePlatform.Android)
         {
             if (AndroidVersion >= 26)
             {
@@ -99,7 +99,7 @@ public static class Vibration
 
     public static void Cancel()
     {
-        if (Application.isMobilePlatform)
+        if (Application.platform == RuntimePlatform.Android)
         {
             vibrator.Call("cancel");
         }
@@ -129,7 +129,7 @@ public static class Vibration
 
     public static bool HasVibrator()
     {
-        if (Application.isMobilePlatform)
+        if (Application.platform == RuntimePlatform.Android)
         {
             AndroidJavaClass contextClass = new AndroidJavaClass("android.content.Context");
             string Context_VIBRATOR_SERVICE = contextClass.GetStatic<string>("VIBRATOR_SERVICE");

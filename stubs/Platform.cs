@@ -7,6 +7,7 @@ namespace UnityEngine;
 
 public enum RuntimePlatform
 {
+    IPhonePlayer = 8,
     Android = 11,
     LinuxPlayer = 13
 }

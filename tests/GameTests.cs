@@ -348,6 +348,8 @@ public class GameTests
         Assert.Contains("[android] vibrate(100)", log);
         Assert.Contains("[android] vibrate([0, 50, 50, 50], -1)", log);
         Assert.DoesNotContain("create", log);
+        Application.platform = RuntimePlatform.IPhonePlayer;
+        Assert.DoesNotContain("[android]", Log(Vibration.VibratePeek));
     }
 
     [Fact]
