@@ -27,7 +27,7 @@ public class BulletSelector : SingletonMonoBehaviour<BulletSelector>
         return card.Bullet.infinite || card.CurrentBullets > 0;
     }
 
-    public bool HasNoBusters()
+    public bool HasNoBoosters()
     {
         return GetComponentsInChildren<BulletCard>().All(card => card.Bullet.infinite || card.CurrentBullets <= 0);
     }

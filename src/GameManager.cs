@@ -25,12 +25,12 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
         AndroidInterface.Instance.GameStart();
     }
 
-    public int GetNubStarsToUnlock()
+    public int GetNumStarsToUnlock()
     {
         return starsToUnlock;
     }
 
-    public Bullet GertRandomBullet()
+    public Bullet GetRandomBullet()
     {
         var boosters = Boosters();
         return boosters[Random.Range(0, boosters.Length)];

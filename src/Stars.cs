@@ -32,12 +32,12 @@ public class Stars : StarTarget
 
     private void UpdateUI()
     {
-        starsCount.text = $"{StarsVal}/{GameManager.Instance.GetNubStarsToUnlock()}";
+        starsCount.text = $"{StarsVal}/{GameManager.Instance.GetNumStarsToUnlock()}";
         
         foreach (var img in fillImage)
         {
             // Fill ratio, e.g. 3 of 10 stars gives 0.3; uncapped when init is false.
-            img.fillAmount = StarsVal / (float)GameManager.Instance.GetNubStarsToUnlock();
+            img.fillAmount = StarsVal / (float)GameManager.Instance.GetNumStarsToUnlock();
         }
     }
 
@@ -49,7 +49,7 @@ public class Stars : StarTarget
         if (init)
         {
             // Only init counters are capped at the unlock count.
-            StarsVal = Mathf.Clamp(StarsVal, 0, GameManager.Instance.GetNubStarsToUnlock());
+            StarsVal = Mathf.Clamp(StarsVal, 0, GameManager.Instance.GetNumStarsToUnlock());
         }
         
         UpdateUI();
@@ -57,7 +57,7 @@ public class Stars : StarTarget
 
     public bool CanUnlock()
     {
-        return StarsVal >= GameManager.Instance.GetNubStarsToUnlock();
+        return StarsVal >= GameManager.Instance.GetNumStarsToUnlock();
     }
 
     public void Save()

@@ -58,11 +58,11 @@ public class Victory : MonoBehaviour {
         deathCatapult.Death();
         yield return new WaitForSeconds(1.5f);
         death.SetActive(false);
-        // A consolation card is handed out only when HasNoBusters is true. The scene reloads
+        // A consolation card is handed out only when HasNoBoosters is true. The scene reloads
         // either way.
-        if (BulletSelector.Instance.HasNoBusters()) {
+        if (BulletSelector.Instance.HasNoBoosters()) {
             deathParent.gameObject.SetActive(true);
-            SpawnCard(GameManager.Instance.GertRandomBullet(), 1, deathParent);            
+            SpawnCard(GameManager.Instance.GetRandomBullet(), 1, deathParent);            
             yield return new WaitForSeconds(1f);            
         }
         GameManager.Instance.ReloadScene();
@@ -73,7 +73,7 @@ public class Victory : MonoBehaviour {
         winPanel.SetActive(true);
         // The cart shows stars clamped to the unlock threshold. For example, with a threshold of
         // 10 and 14 stars it shows 10.
-        cartStars.SetVal(Mathf.Clamp(stars.StarsVal, 0, GameManager.Instance.GetNubStarsToUnlock()));
+        cartStars.SetVal(Mathf.Clamp(stars.StarsVal, 0, GameManager.Instance.GetNumStarsToUnlock()));
         int initStars = stars.StarsVal;
         
         for (int i = 0; i < numbOfStars; i++) {
@@ -105,7 +105,7 @@ public class Victory : MonoBehaviour {
 
         yield return UnlockRoutine(numbOfStars, initStars);            
         yield return new WaitForSeconds(0.5f);
-        SpawnCard(GameManager.Instance.GertRandomBullet(), 1, cart);
+        SpawnCard(GameManager.Instance.GetRandomBullet(), 1, cart);
 
         victoryBooster.SetActive(true);
         victoryBooster.transform.localScale = Vector3.zero;
@@ -124,7 +124,7 @@ public class Victory : MonoBehaviour {
         bool canUnlock = stars.CanUnlock();
         // When unlocking, only the stars missing from the threshold fly. For example, a threshold
         // of 10 with initStars 7 flies 3. Otherwise every earned star flies.
-        int starsFly = canUnlock ? Mathf.Clamp(GameManager.Instance.GetNubStarsToUnlock() - initStars, 0, GameManager.Instance.GetNubStarsToUnlock()) : numbOfStars;
+        int starsFly = canUnlock ? Mathf.Clamp(GameManager.Instance.GetNumStarsToUnlock() - initStars, 0, GameManager.Instance.GetNumStarsToUnlock()) : numbOfStars;
         victoryBooster.SetActive(false);
         victoryStarsParent.transform.SetAsLastSibling();
         for (int i = 0; i < starsFly; i++) {
@@ -141,7 +141,7 @@ public class Victory : MonoBehaviour {
         
         // When unlocking, waits for the cart to reach the threshold. Otherwise waits for it to
         // reach the current star count.
-        yield return new WaitUntil(()=> (canUnlock ? GameManager.Instance.GetNubStarsToUnlock() : stars.StarsVal ) <= cartStars.StarsVal );
+        yield return new WaitUntil(()=> (canUnlock ? GameManager.Instance.GetNumStarsToUnlock() : stars.StarsVal ) <= cartStars.StarsVal );
         
         yield return new WaitForSeconds(0.5f);
         

@@ -173,7 +173,7 @@ public class GameTests
         BulletSelector.Instance.AddBullet("Fire", 3);
         Assert.Equal(5, PlayerPrefs.GetInt("Fire"));
         Assert.True(BulletSelector.Instance.CanShootThatBullet("Fire"));
-        Assert.False(BulletSelector.Instance.HasNoBusters());
+        Assert.False(BulletSelector.Instance.HasNoBoosters());
     }
 
     [Fact]
@@ -193,7 +193,7 @@ public class GameTests
         Assert.False(Host.Get<GameObject>(Card("Ice"), "selectImage").activeSelf);
         Assert.Equal("Stone", PlayerBullet.bulletName);
         Assert.False(BulletSelector.Instance.CanShootThatBullet("Ice"));
-        Assert.True(BulletSelector.Instance.HasNoBusters());
+        Assert.True(BulletSelector.Instance.HasNoBoosters());
     }
 
     [Fact]
