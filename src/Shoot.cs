@@ -257,10 +257,9 @@ public class Shoot : MonoBehaviour
         }
 
 
-        Ray newRay;
         // The drag is measured from the press point and scaled by aimSpeed; the AI passes noOffset
         // to aim at exact screen points.
-        newRay = noOffset ? _cam.ScreenPointToRay(cursorPos) : _cam.ScreenPointToRay((cursorPos - _offset) * bullet.aimSpeed);
+        var newRay = noOffset ? _cam.ScreenPointToRay(cursorPos) : _cam.ScreenPointToRay((cursorPos - _offset) * bullet.aimSpeed);
         // get intersection with ground and align to normal
         if (!Physics.Raycast(newRay, out var hit)
             || hit.collider == null)
@@ -448,12 +447,12 @@ public class Shoot : MonoBehaviour
             Destroy(ball.gameObject);
         }
 
-        var tra = Instantiate(newBullet.bullet, holder).GetComponent<BombTrigger>();
-        var objTransform = tra.transform;
-        tra.GetComponent<Rigidbody>().isKinematic = true;
-        tra.GetComponent<LineRenderer>().enabled = false;
+        var bombTrigger = Instantiate(newBullet.bullet, holder);
+        var objTransform = bombTrigger.transform;
+        bombTrigger.GetComponent<Rigidbody>().isKinematic = true;
+        bombTrigger.GetComponent<LineRenderer>().enabled = false;
         objTransform.localPosition = Vector3.zero;
         objTransform.localRotation = Quaternion.identity;
-        tra.GetComponent<BombTrigger>().SpawnSmoke();
+        bombTrigger.SpawnSmoke();
     }
 }

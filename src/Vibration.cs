@@ -120,7 +120,7 @@ public static class Vibration
                 string androidStr = SystemInfo.operatingSystem;
                 int androidIndex = androidStr.IndexOf("API-");
 
-                apiLevel = int.Parse((androidStr.Substring(androidIndex + 4, 2)).ToString());
+                apiLevel = int.Parse(androidStr.Substring(androidIndex + 4, 2));
             }
 
             return apiLevel;
@@ -134,10 +134,7 @@ public static class Vibration
             AndroidJavaClass contextClass = new AndroidJavaClass("android.content.Context");
             string Context_VIBRATOR_SERVICE = contextClass.GetStatic<string>("VIBRATOR_SERVICE");
             AndroidJavaObject systemService = context.Call<AndroidJavaObject>("getSystemService", Context_VIBRATOR_SERVICE);
-            if (systemService.Call<bool>("hasVibrator"))
-                return true;
-            else
-                return false;
+            return systemService.Call<bool>("hasVibrator");
         }
 
         return false;

@@ -95,7 +95,7 @@ public class Victory : MonoBehaviour {
             f.target = stars;
             f.offset = Random.Range(-0.1f, 0.1f);
             f.transform.position = victoryStarsParent.GetChild(i).position;
-            f.transform.localRotation = Quaternion.Euler(0, 0, 0);
+            f.transform.localRotation = Quaternion.identity;
             yield return new WaitForSeconds(0.1f);
         }
             
@@ -126,13 +126,13 @@ public class Victory : MonoBehaviour {
         // of 10 with initStars 7 flies 3. Otherwise every earned star flies.
         int starsFly = canUnlock ? Mathf.Clamp(GameManager.Instance.GetNumStarsToUnlock() - initStars, 0, GameManager.Instance.GetNumStarsToUnlock()) : numbOfStars;
         victoryBooster.SetActive(false);
-        victoryStarsParent.transform.SetAsLastSibling();
+        victoryStarsParent.SetAsLastSibling();
         for (int i = 0; i < starsFly; i++) {
             StarFly f = Instantiate(starPrefab, victoryStarsParent.parent);
             f.target = cartStars;
             f.offset = Random.Range(-0.15f, 0.15f);
             f.transform.position = stars.transform.position;
-            f.transform.localRotation = Quaternion.Euler(0, 0, 0);
+            f.transform.localRotation = Quaternion.identity;
             if (canUnlock) { 
                 stars.AddStars(-1);
             }
@@ -145,7 +145,7 @@ public class Victory : MonoBehaviour {
         
         yield return new WaitForSeconds(0.5f);
         
-        cart.transform.DOPunchPosition(new Vector3(20f, 0, 0), 0.5f, 15);
+        cart.DOPunchPosition(new Vector3(20f, 0, 0), 0.5f, 15);
         audio.PlayOneShot(opencart);
         if (canUnlock) {
             // Together with the per-star decrements, this leaves only the overflow. For example,
@@ -154,7 +154,7 @@ public class Victory : MonoBehaviour {
             yield return new WaitForSeconds(0.5f);
             
             // Requires the cart to have at least four children.
-            cart.transform.GetChild(3).DOScale(Vector3.one * 1.5f, 0.5f);
+            cart.GetChild(3).DOScale(Vector3.one * 1.5f, 0.5f);
             
             Dictionary<Bullet, int> rewards = GameManager.Instance.GetRewards();
             yield return new WaitForSeconds(0.5f);
@@ -178,7 +178,7 @@ public class Victory : MonoBehaviour {
     private void SpawnCard(Bullet bullet, int numb, Transform parent) {
         BulletCard b = Instantiate(cardPrefab, parent);
         b.transform.position = parent.position;
-        b.transform.localRotation = Quaternion.Euler(0, 0, 0);
+        b.transform.localRotation = Quaternion.identity;
         b.SetBullet(bullet, numb, true);
         BulletSelector.Instance.AddBullet(bullet.bulletName, numb);
 
